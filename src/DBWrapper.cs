@@ -23,7 +23,7 @@ namespace WindowsFormsApplication1
 
         string userName = "dbuser01";
         string password = "<DB_PASSWORD>";
-        string server = "10.0.0.13";
+        string server = System.Configuration.ConfigurationManager.AppSettings["server"] ?? "10.0.0.13";
         string trustedConnection = "no";
         string database = "MVP";
         string connTimeOut = "30"; //Connection Timeout

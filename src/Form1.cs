@@ -23,12 +23,13 @@ namespace WindowsFormsApplication1
 
         /// <summary>
         /// Adds one list entry per table, using its TableName. The grid's DataMember is later set
-        /// from this text, so each entry must be a table name in the bound DataSet. Entries are
-        /// added, never cleared.
+        /// from this text, so each entry must be a table name in the bound DataSet. The list is
+        /// cleared first, so a second connect does not list the tables twice.
         /// </summary>
         public void setDataSet(DataSet dS)
         {
             dataGridView1.DataSource = dS;
+            listBox1.Items.Clear();
             foreach (DataTable table in dS.Tables)
             {
                 listBox1.Items.Add(table.ToString());

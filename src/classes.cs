@@ -54,13 +54,13 @@ namespace WindowsFormsApplication1
         }
 
         /// <summary>
-        /// Gives one "Name: value" line per field, each ending in "\n". The user name is not
-        /// listed.
+        /// Gives one "Name: value" line per field, each ending in "\n".
         /// </summary>
-        public string ToString()
+        public override string ToString()
         {
             String st = "";
             st = st + "U_ID: " + this.U_ID + "\n";
+            st = st + "userName: " + this.userName + "\n";
             st = st + "U_Fname: " + this.U_Fname + "\n";
             st = st + "U_Lname: " + this.U_Lname + "\n";
             st = st + "PW: " + this.PW + "\n";
