@@ -42,13 +42,10 @@ def datetimn(v):
 
 
 def column(values):
-    """TYPE_INFO of a column, chosen from its values, and the writer of one value."""
+    """TYPE_INFO of a column, chosen from its values, and the writer of one value; other values go as text."""
     kinds = {type(v) for v in values if v is not None}
-    if kinds == {int}:
-        size = 4 if all(-2**31 <= v < 2**31 for v in values if v is not None) else 8
-        return bytes([0x26, size]), lambda v: b'\x00' if v is None else bytes([size]) + v.to_bytes(size, 'little', signed=True)
-    if kinds == {float}:
-        return b'\x6d\x08', lambda v: b'\x00' if v is None else struct.pack('<Bd', 8, v)
+    if kinds == {int} and all(-2**31 <= v < 2**31 for v in values if v is not None):
+        return b'\x26\x04', lambda v: b'\x00' if v is None else struct.pack('<Bi', 4, v)
     if kinds == {datetime.datetime}:
         return b'\x6f\x08', datetimn
     return b'\xe7\x40\x1f' + COLLATION, nvarchar
