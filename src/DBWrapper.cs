@@ -6,7 +6,8 @@ using System.Windows.Forms;
 namespace WindowsFormsApplication1
 {
     /// <summary>
-    /// Holds a single SqlConnection. Each openConnection call replaces it with a new one.
+    /// Holds a single SqlConnection. Each openConnection call disposes it and replaces it with a
+    /// new one.
     /// </summary>
     public class DBWrapper
     {
@@ -51,6 +52,8 @@ namespace WindowsFormsApplication1
         /// </summary>
         public void openConnection()
         {
+            if (dbConn != null)
+                dbConn.Dispose();
             this.dbConn = new SqlConnection(buildConnString(this.userName, this.password, this.server, this.trustedConnection, this.database, this.connTimeOut));
             try
             {
@@ -68,6 +71,8 @@ namespace WindowsFormsApplication1
         /// </summary>
         public void openConnection(string srvr)
         {
+            if (dbConn != null)
+                dbConn.Dispose();
             this.dbConn = new SqlConnection(buildConnString(this.userName, this.password, srvr, this.trustedConnection, this.database, this.connTimeOut));
             try
             {
@@ -84,6 +89,8 @@ namespace WindowsFormsApplication1
 
         public void openConnection(string uN, string pass, string srvr, string trustConn, string dB, string connTime)
         {
+            if (dbConn != null)
+                dbConn.Dispose();
             this.dbConn = new SqlConnection(buildConnString(uN, pass, srvr, trustConn, dB, connTime));
             try
             {

@@ -15,6 +15,7 @@ namespace WindowsFormsApplication1
         private Label lbl_Server;
         private TextBox textBox1;
         private Button btn_Connect;
+        private DBWrapper dbw = new DBWrapper();
 
         public Form1()
         {
@@ -46,13 +47,20 @@ namespace WindowsFormsApplication1
 
         private void btn_Connect_Click(object sender, EventArgs e)
         {
-            // Only a non-empty server text is tried. Every connect builds a new wrapper and
-            // connection.
+            // Only a non-empty server text is tried. Every connect opens a new connection in the
+            // form's wrapper, which releases the one before. A server that can't be reached is
+            // reported, not thrown.
             if (!textBox1.Text.Equals(string.Empty))
             {
-                DBWrapper dbw = new DBWrapper();
-                dbw.openConnection(textBox1.Text);
-                setDataSet(dbw.getAllTables());
+                try
+                {
+                    dbw.openConnection(textBox1.Text);
+                    setDataSet(dbw.getAllTables());
+                }
+                catch (SqlException ex)
+                {
+                    MessageBox.Show("Error opening DB Connection:\n" + ex.Message);
+                }
             }
             else MessageBox.Show("Please enter a server into the box!");
         }

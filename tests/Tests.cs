@@ -71,6 +71,31 @@ namespace WindowsFormsApplication1.Tests
         }
 
         [Fact]
+        public void ConnectToAnAbsentServerShowsAMessage()
+        {
+            using (Form1 form = new Form1())
+            {
+                form.Show();
+                form.Controls["textBox1"].Text = "127.0.0.1,1";
+                int shown = 0;
+                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f != form).ToList())
+                    {
+                        shown++;
+                        box.Close();
+                    }
+                };
+                timer.Start();
+                ((Button)form.Controls["btn_Connect"]).PerformClick();
+                timer.Stop();
+                Assert.Equal(1, shown);
+                Assert.Empty(((ListBox)form.Controls["listBox1"]).Items);
+            }
+        }
+
+        [Fact]
         public void PickingUsersShowsItsRows()
         {
             using (Form1 form = connectedForm(1))
